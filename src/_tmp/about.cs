@@ -58,7 +58,7 @@ internal static class InstallerText {
         Add("Uninstall", "Desinstalar", "Desinstalar");
         Add("Continue", "Continuar", "Continuar");
         Add("Remove RalroNia? Your license, trial, preferences and library will be kept.", "Desinstalar o RalroNia? Sua licença, trial, preferências e biblioteca serão mantidas.", "¿Desinstalar RalroNia? Se conservarán tu licencia, prueba, preferencias y biblioteca.");
-        Add("RalroNia, AnyNow and Nowload. Everything stays on your PC.", "RalroNia, AnyNow e Nowload. Tudo fica no seu PC.", "RalroNia, AnyNow y Nowload. Todo se queda en tu PC.");
+        Add("RalroNia, MelleNex and Nowload. Everything stays on your PC.", "RalroNia, MelleNex e Nowload. Tudo fica no seu PC.", "RalroNia, MelleNex y Nowload. Todo se queda en tu PC.");
         Add("Included in RalroNia", "Incluído no RalroNia", "Incluido en RalroNia");
         Add("Review pauses and apply cuts to your Premiere sequence.", "Revise as pausas e aplique os cortes na sua sequência do Premiere.", "Revisa las pausas y aplica los cortes a tu secuencia de Premiere.");
         Add("Find your files and send them to the Premiere timeline.", "Encontre seus arquivos e envie para a timeline do Premiere.", "Encuentra tus archivos y envíalos a la línea de tiempo de Premiere.");
@@ -81,7 +81,7 @@ internal static class InstallerText {
         Add("Ready to remove RalroNia?", "Pronto para desinstalar o RalroNia?", "¿Listo para desinstalar RalroNia?");
         Add("Your editing tools.", "Suas ferramentas de edição.", "Tus herramientas de edición.");
         Add("The app and its connectors will be removed. Your personal data will be kept.", "O app e seus connectors serão removidos. Seus dados pessoais serão mantidos.", "Se eliminarán la app y sus connectors. Se conservarán tus datos personales.");
-        Add("RalroNia, AnyNow and Nowload, with your selected Premiere connectors.", "RalroNia, AnyNow e Nowload, com os connectors do Premiere selecionados.", "RalroNia, AnyNow y Nowload, con los connectors de Premiere seleccionados.");
+        Add("RalroNia, MelleNex and Nowload, with your selected Premiere connectors.", "RalroNia, MelleNex e Nowload, com os connectors do Premiere selecionados.", "RalroNia, MelleNex y Nowload, con los connectors de Premiere seleccionados.");
         Add("Restoring your setup…", "Restaurando sua instalação…", "Restaurando tu instalación…");
         Add("Removing RalroNia…", "Desinstalando o RalroNia…", "Desinstalando RalroNia…");
         Add("Making everything ready…", "Preparando tudo…", "Preparando todo…");

@@ -56,4 +56,5 @@ static class Maintenance {
         catch (Exception first) { connectors.Restore(first); throw; }
     }
 }
+sealed class ExistingInstallation { internal string Target; internal bool Found; internal string Version; internal bool CanUpdate,SameOrNewer,Newer; }
 }
