@@ -1,4 +1,4 @@
-using System; using System.Collections.Generic; using System.IO; using System.Linq; using System.Security.Cryptography; using System.Xml;
+using System; using System.Collections.Generic; using System.IO; using System.Linq; using System.Xml;
 namespace RenriMex {
 static class PremiereConnectors {
     const string Legacy="com.ralronia.connector";
@@ -9,9 +9,9 @@ static class PremiereConnectors {
         var manifest=Manifest(package); if (manifest==null || manifest.DocumentElement.GetAttribute("ExtensionBundleId")!=version.Id || !manifest.GetElementsByTagName("Host").Cast<XmlElement>().Any(x=>x.GetAttribute("Name")=="PPRO" && x.GetAttribute("Version")==version.HostRange)) throw new IOException("The connector package does not match the selected Premiere version.");
         string signatures=Path.Combine(package,"META-INF","signatures.xml"); Engine.CheckLinks(signatures); if (!File.Exists(signatures)) throw new IOException("The connector signature is incomplete.");
         var signed=new Dictionary<string,string>(StringComparer.OrdinalIgnoreCase); var doc=new XmlDocument{XmlResolver=null}; doc.Load(signatures);
-        foreach (XmlElement reference in doc.GetElementsByTagName("Reference")) { string uri=reference.GetAttribute("URI"); if (uri=="" || uri.StartsWith("#")) continue; var digest=reference.GetElementsByTagName("DigestValue").Cast<XmlElement>().FirstOrDefault(); if (digest==null || digest.InnerText.Trim()=="") throw new IOException("The connector signature is incomplete."); signed[Engine.Under(package,Uri.UnescapeDataString(uri))]=digest.InnerText.Trim(); }
+        foreach (XmlElement reference in doc.GetElementsByTagName("Reference")) { string uri=reference.GetAttribute("URI"); if (uri=="" || uri.StartsWith("#")) continue; var digest=reference.GetElementsByTagName("DigestValue").Cast<XmlElement>().FirstOrDefault(); if (digest==null || digest.InnerText.Trim()=="") throw new IOException("The connector signature is incomplete."); signed[Engine.Under(package,Uri.UnescapeDataString(uri))]=BitConverter.ToString(Convert.FromBase64String(digest.InnerText.Trim())).Replace("-","").ToLowerInvariant(); }
         if (signed.Count==0) throw new IOException("The connector signature is incomplete.");
-        foreach (var item in signed) { if (!File.Exists(item.Key)) throw new IOException("The connector files have changed after signing."); using (var sha=SHA256.Create()) using (var stream=File.OpenRead(item.Key)) if (Convert.ToBase64String(sha.ComputeHash(stream))!=item.Value) throw new IOException("The connector files have changed after signing."); }
+        foreach (var item in signed) if (!File.Exists(item.Key) || Engine.Hash(item.Key)!=item.Value) throw new IOException("The connector files have changed after signing.");
         foreach (string file in Directory.GetFiles(package,"*",SearchOption.AllDirectories)) { Engine.CheckLinks(file); if (!signed.ContainsKey(file) && !string.Equals(file,signatures,StringComparison.OrdinalIgnoreCase)) throw new IOException("An unsigned file was added to the connector."); }
     }
     static void Backup(string folder,string backup,string name) { Directory.CreateDirectory(backup); Directory.Move(folder,Engine.Under(backup,name+"-"+Guid.NewGuid().ToString("N"))); }
