@@ -15,17 +15,16 @@ static class PremiereConnectors {
         foreach (string file in Directory.GetFiles(package,"*",SearchOption.AllDirectories)) { Engine.CheckLinks(file); if (!signed.ContainsKey(file) && !string.Equals(file,signatures,StringComparison.OrdinalIgnoreCase)) throw new IOException("An unsigned file was added to the connector."); }
     }
     static void Backup(string folder,string backup,string name) { Directory.CreateDirectory(backup); Directory.Move(folder,Engine.Under(backup,name+"-"+Guid.NewGuid().ToString("N"))); }
+    static bool BackupInstalled(PremiereVersion version,string[] roots,string backup) { bool found=false; foreach (string root in roots) { string folder=Engine.Under(root,version.Id); if (Directory.Exists(folder)) { Backup(folder,backup,version.Id); found=true; } } return found; }
     static string[] LegacyFolders(string[] roots) { return roots.Where(Directory.Exists).SelectMany(Directory.GetDirectories).Where(x=>{ Engine.CheckLinks(x); return BundleId(x)==Legacy; }).ToArray(); }
     static string Install(string packages,PremiereVersion version,string[] roots,string backup) {
-        string package=Engine.Under(packages,version.Id); Engine.CheckLinks(package); Verify(package,version);
-        foreach (string root in roots) { string folder=Engine.Under(root,version.Id); if (Directory.Exists(folder)) Backup(folder,backup,version.Id); }
+        string package=Engine.Under(packages,version.Id); Verify(package,version); BackupInstalled(version,roots,backup);
         foreach (string folder in LegacyFolders(roots)) Backup(folder,backup,"legacy-install");
         Engine.CopyTree(package,Engine.Under(roots[0],version.Id)); return "Installed";
     }
     static string Remove(PremiereVersion version,string[] roots,string backup) {
         if (LegacyFolders(roots).Length>0) throw new IOException("Install the per-version preview first. The old shared connector cannot be removed for just one version.");
-        bool removed=false; foreach (string root in roots) { string folder=Engine.Under(root,version.Id); if (Directory.Exists(folder)) { Backup(folder,backup,version.Id); removed=true; } }
-        return removed?"Removed":"Not installed";
+        return BackupInstalled(version,roots,backup)?"Removed":"Not installed";
     }
     internal static List<Dictionary<string,object>> Apply(string packages,PremiereVersion[] versions,string[] roots,string backup,bool remove) {
         var results=new List<Dictionary<string,object>>();
