@@ -401,7 +401,7 @@ void OpenLog(){if(connectorLog!=null)System.Diagnostics.Process.Start(new System
 
 async void ManageConnectors(object sender,EventArgs e)
 {
-if(connectorLog!=null){OpenLog();return;}
+if(premiereVersions.Manage.Text==T("Open installation log")){OpenLog();return;}
 try
 {
 if(preview||premiereVersions.Selected.Length==0)return;

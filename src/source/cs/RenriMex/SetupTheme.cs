@@ -25,10 +25,14 @@ static class SetupFonts {
         }
     }
     internal static System.Drawing.Font At(float size,bool bold=false) {
-        if (collection.Families.Length>0)
+        System.Drawing.FontFamily[] families=collection.Families;
+        if (families.Length>0) {
+            System.Drawing.FontFamily family=families[bold?families.Length-1:0];
             return new System.Drawing.Font
-                (collection.Families[0],size,bold?System.Drawing.FontStyle.Bold
+                (family,size,bold&&family.Name==families[0].Name
+                 &&family.IsStyleAvailable(System.Drawing.FontStyle.Bold)?System.Drawing.FontStyle.Bold
                  :System.Drawing.FontStyle.Regular);
+        }
         return new System.Drawing.Font
             ("Segoe UI",size,bold?System.Drawing.FontStyle.Bold
              :System.Drawing.FontStyle.Regular);
