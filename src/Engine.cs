@@ -117,13 +117,13 @@ namespace RenriMex {
             var parent = Path.GetDirectoryName(target); var id = Guid.NewGuid().ToString("N"); Directory.CreateDirectory(parent);
             var staging = Path.Combine(parent, ".ralronia-stage-" + id);
             var oldApp = target + ".previous-" + id; var oldConnector = connector + ".previous-" + id;
-            bool hadApp = false, hadConnector = false, appSwapped = false, connectorSwapped = false; var oldMaintenance = new List<string>(); var shell = system ? new ShellState() : null;
+            bool hadApp = false, hadConnector = false, appSwapped = false, connectorSwapped = false; var preservedFiles = new List<string>(); var shell = system ? new ShellState() : null;
             try {
                 if (checkpoint != null) checkpoint();
                 Extract(payload, staging, progress, checkpoint);
                 var app = Path.Combine(staging, "app"); var embeddedConnector = Path.Combine(staging, "connector"); if (!File.Exists(Path.Combine(app, "RalroNia.exe")) || !File.Exists(Path.Combine(app, "Uninstall.exe"))) throw new IOException("The desktop application is missing.");
                 var bundledConnector = Path.Combine(app, "_internal", "connector-signed"); if (installSharedConnector) { CopyTree(bundledConnector, embeddedConnector); if (!Owned(embeddedConnector)) throw new IOException("The signed connector is missing its installation file list. Rebuild the package."); }
-                Maintenance.WriteVersion(app); Mark(app); if (Owned(target)) oldMaintenance = Maintenance.PreserveUserFiles(target, app, checkpoint);
+                Maintenance.WriteVersion(app); Mark(app); if (Owned(target)) preservedFiles = Maintenance.PreserveUserFiles(target, app, checkpoint);
                 if (system && !WebViewPresent()) { progress(68, "Installing Microsoft Edge WebView2 Runtime"); var webView = Process.Start(new ProcessStartInfo(Path.Combine(staging, "runtime", "WebView2.exe"), "/silent /install") { UseShellExecute = false, CreateNoWindow = true }); if (!webView.WaitForExit(600000)) throw new IOException("WebView2 installation is still running. Wait for it to finish, then try again."); if (!WebViewPresent()) throw new IOException("WebView2 could not be installed (code " + webView.ExitCode + "). Restart Windows and try again."); }
                 if (system) EnsureClosed();
                 if (checkpoint != null) checkpoint();
@@ -140,11 +140,11 @@ namespace RenriMex {
                 var failures = new List<Exception>();
                 if (shell != null) { try { shell.Restore(); } catch (Exception inner) { failures.Add(inner); } }
                 try { if (connectorSwapped) RemoveOwned(connector); if (hadConnector) Directory.Move(oldConnector, connector); } catch (Exception inner) { failures.Add(inner); }
-                try { if (appSwapped) { Maintenance.RemovePreserved(target, oldApp, oldMaintenance); RemoveOwned(target); } if (hadApp) Directory.Move(oldApp, target); } catch (Exception inner) { failures.Add(inner); }
+                try { if (appSwapped) { Maintenance.RemovePreserved(target, oldApp, preservedFiles); RemoveOwned(target); } if (hadApp) Directory.Move(oldApp, target); } catch (Exception inner) { failures.Add(inner); }
                 if (failures.Count > 0) throw new AggregateException("Setup failed and could not restore every file. Previous files are preserved in .previous folders next to the installation.", new[] { exception }.Concat(failures));
                 throw;
             } finally { try { RemoveScratch(staging, parent); } catch { } }
-            if (hadApp && Owned(oldApp)) { try { Maintenance.RemovePreserved(oldApp, target, oldMaintenance); RemoveOwned(oldApp); } catch { } }
+            if (hadApp && Owned(oldApp)) { try { Maintenance.RemovePreserved(oldApp, target, preservedFiles); RemoveOwned(oldApp); } catch { } }
             if (hadConnector && Owned(oldConnector)) { try { RemoveOwned(oldConnector); } catch { } }
             progress(100, "RalroNia is installed");
         }
@@ -160,10 +160,10 @@ namespace RenriMex {
         internal static void Uninstall(string target, string connector, bool system, Action checkpoint = null, Action beforeCommit = null) {
             CheckLinks(target); CheckLinks(connector); if (!Owned(target)) throw new IOException("The selected folder is not a RalroNia installation.");
             if (system) { if (!String.Equals(NormalizeTarget(target), RememberedTarget(), StringComparison.OrdinalIgnoreCase)) throw new IOException("The installation location could not be verified."); EnsureClosed(); }
-            var old = target + ".previous-" + Guid.NewGuid().ToString("N"); var oldConnector = connector + ".previous-" + Guid.NewGuid().ToString("N"); var oldMaintenance = new List<string>(); bool appSwapped = false, connectorSwapped = false; var shell = system ? new ShellState() : null;
+            var old = target + ".previous-" + Guid.NewGuid().ToString("N"); var oldConnector = connector + ".previous-" + Guid.NewGuid().ToString("N"); var preservedFiles = new List<string>(); bool appSwapped = false, connectorSwapped = false; var shell = system ? new ShellState() : null;
             try {
                 if (checkpoint != null) checkpoint();
-                Directory.Move(target, old); appSwapped = true; oldMaintenance = Maintenance.UserFiles(old); Maintenance.PreserveUserFiles(old, target, checkpoint);
+                Directory.Move(target, old); appSwapped = true; preservedFiles = Maintenance.UserFiles(old); Maintenance.PreserveUserFiles(old, target, checkpoint);
                 if (Owned(connector)) { Directory.Move(connector, oldConnector); connectorSwapped = true; }
                 if (checkpoint != null) checkpoint();
                 if (beforeCommit != null) beforeCommit();
@@ -173,11 +173,11 @@ namespace RenriMex {
                 var failures = new List<Exception>();
                 if (shell != null) { try { shell.Restore(); } catch (Exception inner) { failures.Add(inner); } }
                 try { if (connectorSwapped) Directory.Move(oldConnector, connector); } catch (Exception inner) { failures.Add(inner); }
-                try { if (appSwapped) { Maintenance.RemovePreserved(target, old, oldMaintenance); if (Directory.Exists(target)) RemoveEmpty(target); Directory.Move(old, target); } } catch (Exception inner) { failures.Add(inner); }
+                try { if (appSwapped) { Maintenance.RemovePreserved(target, old, preservedFiles); if (Directory.Exists(target)) RemoveEmpty(target); Directory.Move(old, target); } } catch (Exception inner) { failures.Add(inner); }
                 if (failures.Count > 0) throw new AggregateException("Setup failed and could not restore every file. Previous files are preserved in .previous folders next to the installation.", new[] { exception }.Concat(failures));
                 throw;
             }
-            try { Maintenance.RemovePreserved(old, target, oldMaintenance); RemoveOwned(old); } catch { /* The committed uninstall remains safe. */ }
+            try { Maintenance.RemovePreserved(old, target, preservedFiles); RemoveOwned(old); } catch { /* The committed uninstall remains safe. */ }
             if (connectorSwapped) { try { RemoveOwned(oldConnector); } catch { } }
         }
     }
