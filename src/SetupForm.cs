@@ -11,7 +11,7 @@ namespace RenriMex{internal sealed class SetupForm:Form
 readonly bool preview;readonly bool connectorsOnly;
 bool remove,busy,done,failed,reinstallMode,keyboardNavigation,fittingWindow;
 volatile bool cancelled;
-int page;string target;string connectorLog;Exception lastFailure;
+int page;string target;string installationLog;Exception lastFailure;
 readonly ExistingInstallation existing;
 readonly Panel content;readonly Panel appearancePanel;
 readonly SetupProgress bar;
@@ -375,7 +375,7 @@ Engine.EnsureClosed();if(connectorsOnly&&!Engine.Owned(target))throw new IOExcep
 bool shortcut=desktop.Checked;PremiereVersion[] selected=premiereVersions.Selected;PremiereVersion[] all=premiereVersions.Versions;string[] roots=PremiereConnectors.Roots(all);string backup=Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),"RalroNia","ConnectorBackups",DateTime.UtcNow.ToString("yyyyMMdd-HHmmss")+"-"+Guid.NewGuid().ToString("N").Substring(0,6));
 List<Dictionary<string,object>> results=await System.Threading.Tasks.Task.Run(delegate{if(remove)return Maintenance.Uninstall(target,Progress,true,all,roots,backup,delegate{return cancelled;});if(connectorsOnly){List<Dictionary<string,object>> linked=PremiereConnectors.Apply(Path.Combine(target,"_internal","connector-versions"),selected,roots,backup,false);if(linked.Any(delegate(Dictionary<string,object> x){return !(bool)x["success"];}))throw new IOException("Some connectors could not be installed");return linked;}using(System.IO.Stream payload=Program.Payload())return Maintenance.Install(payload,target,shortcut,Progress,true,selected,all,roots,backup,delegate{return cancelled;});});
 premiereVersions.ShowResults(results);done=true;ShowPage(4);
-try{connectorLog=PremiereConnectors.Log(results,backup,remove?"uninstall":existing.Found?"update":"install");}
+try{installationLog=PremiereConnectors.Log(results,backup,remove?"uninstall":existing.Found?"update":"install");}
 catch(Exception ex){MessageBox.Show(this,T("Setup finished, but its log could not be saved.")+"\n"+ex.Message,"RalroNia",MessageBoxButtons.OK,MessageBoxIcon.Information);}
 foreach(Control child in pages[4].Controls)if(child.Tag as string=="Your projects and personal data have been kept.")child.Visible=false;
 for(int i=0;i<results.Count;i++){Dictionary<string,object> v=results[i];Label line=Label("Premiere Pro "+v["premiere"]+" · "+T((string)v["result"]),24,120+i*21,420,21,10,false,pages[4]);line.Tag=null;}
@@ -386,9 +386,9 @@ ApplyTheme();
 }
 catch(Exception error)
 {
-failed=true;lastFailure=error;ShowPage(3);connectorLog=Path.Combine(Path.GetTempPath(),"RalroNia-Setup-"+DateTime.UtcNow.ToString("yyyyMMdd-HHmmss")+"-error.txt");File.WriteAllText(connectorLog,error.ToString());
+failed=true;lastFailure=error;ShowPage(3);installationLog=Path.Combine(Path.GetTempPath(),"RalroNia-Setup-"+DateTime.UtcNow.ToString("yyyyMMdd-HHmmss")+"-error.txt");File.WriteAllText(installationLog,error.ToString());
 title.Text=T(error is OperationCanceledException?"Setup cancelled.":"Setup could not finish.");subtitle.Text=T("Read the details below before trying again.");status.Text=T(error is OperationCanceledException?"Your previous installation has been restored.":"No changes were committed. Check the recovery log.");if(error is AggregateException)status.Text=T("Recovery needs attention. Your backup copies have been kept.");detail.Text=T(error.Message);back.Text=T("Back");action.Text=T("Open installation log");
-MessageBox.Show(this,T(error.Message)+"\n\n"+T("Details: ")+connectorLog,"RalroNia",MessageBoxButtons.OK,MessageBoxIcon.Information);
+MessageBox.Show(this,T(error.Message)+"\n\n"+T("Details: ")+installationLog,"RalroNia",MessageBoxButtons.OK,MessageBoxIcon.Information);
 }
 finally
 {
@@ -397,7 +397,7 @@ busy=false;cancelled=false;language.Enabled=theme.Enabled=paletteChoice.Enabled=
 }
 
 void ErrorLog(object sender,EventArgs e){OpenLog();}
-void OpenLog(){if(connectorLog!=null)System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(connectorLog){UseShellExecute=true});}
+void OpenLog(){if(installationLog!=null)System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(installationLog){UseShellExecute=true});}
 
 async void ManageConnectors(object sender,EventArgs e)
 {
@@ -408,7 +408,7 @@ if(preview||premiereVersions.Selected.Length==0)return;
 if(!Confirm("Remove only the selected connectors? RalroNia and your projects will be kept."))return;
 Engine.EnsureClosed();busy=true;premiereVersions.Enabled=action.Enabled=back.Enabled=false;PremiereVersion[] selected=premiereVersions.Selected;string[] roots=PremiereConnectors.Roots(premiereVersions.Versions);string backup=Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),"RalroNia","ConnectorBackups",Guid.NewGuid().ToString("N"));
 List<Dictionary<string,object>> results=await System.Threading.Tasks.Task.Run(delegate{return PremiereConnectors.Apply("",selected,roots,backup,true);});
-connectorLog=PremiereConnectors.Log(results,backup,"remove-selected");
+installationLog=PremiereConnectors.Log(results,backup,"remove-selected");
 premiereVersions.ShowResults(results);premiereVersions.Manage.Text=T("Open installation log");
 }
 catch(Exception error){MessageBox.Show(this,T(error.Message),"RalroNia",MessageBoxButtons.OK,MessageBoxIcon.Information);}
