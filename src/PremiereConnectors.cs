@@ -1,7 +1,7 @@
 using System; using System.Collections.Generic; using System.IO; using System.Linq; using System.Xml;
 namespace RenriMex {
 static class PremiereConnectors {
-    const string Legacy="com.ralronia.connector";
+    internal const string Legacy="com.ralronia.connector";
     static XmlDocument Manifest(string folder) { string path=Path.Combine(folder,"CSXS","manifest.xml"); Engine.CheckLinks(path); if (!File.Exists(path)) return null; var doc=new XmlDocument{XmlResolver=null}; try { doc.Load(path); } catch (XmlException) { return null; } return doc; }
     internal static string BundleId(string folder) { var doc=Manifest(folder); string id=doc==null?"":doc.DocumentElement.GetAttribute("ExtensionBundleId"); return id==""?null:id; }
     internal static string[] Roots(PremiereVersion[] versions) { return new[]{Path.GetDirectoryName(Engine.DefaultConnector)}; }
