@@ -138,8 +138,8 @@ namespace RenriMex
             int x = bounds.X + TextRenderer.MeasureText(g, parts[0], Font).Width + 8, y = bounds.Y + (bounds.Height - 11) / 2;
             using (SolidBrush fill = new SolidBrush(color))
             {
-                g.FillRectangle(fill, x, y, (float)4.5, 11);
-                g.FillPolygon(fill, new PointF[] { new PointF(x + (float)6.5, y), new PointF(x + 12, y), new PointF(x + (float)6.5, y + 11) });
+                g.FillRectangle(fill, x, y, 4.5f, 11);
+                g.FillPolygon(fill, new PointF[] { new PointF(x + 6.5f, y), new PointF(x + 12, y), new PointF(x + 6.5f, y + 11) });
             }
             using (Font small = new Font(Font.FontFamily, 8, FontStyle.Regular))
                 TextRenderer.DrawText(g, parts[1], small, new Rectangle(x + 17, bounds.Y, Math.Max(0, bounds.Right - x - 17), bounds.Height), color, TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter);

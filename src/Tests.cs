@@ -37,10 +37,10 @@ namespace RenriMex {
    using(MemoryStream package=Fixture("v2")){Engine.Install(package,app,connector,false,progress,false);}
    Assert(File.ReadAllText(Path.Combine(connector,"CSXS/manifest.xml"))=="v2","Upgrade failed");
    bool rollback=false;
-   try{using(MemoryStream package=Fixture("bad"))Engine.Install(package,app,connector,false,progress,false,(Action)delegate{throw new IOException("Injected failure");}, null,true);}catch(IOException){rollback=true;}
+   try{using(MemoryStream package=Fixture("bad"))Engine.Install(package,app,connector,false,progress,false,delegate{throw new IOException("Injected failure");}, null,true);}catch(IOException){rollback=true;}
    Assert(rollback&&File.ReadAllText(Path.Combine(app,"RalroNia.exe"))=="v2"&&File.ReadAllText(Path.Combine(connector,"CSXS/manifest.xml"))=="v2","Rollback failed");
    rollback=false;
-   try{using(MemoryStream package=Fixture("bad"))Engine.Install(package,app,connector,false,progress,false,null,(Action)delegate{throw new IOException("Injected connector failure");}, true);}catch(IOException){rollback=true;}
+   try{using(MemoryStream package=Fixture("bad"))Engine.Install(package,app,connector,false,progress,false,null,delegate{throw new IOException("Injected connector failure");}, true);}catch(IOException){rollback=true;}
    Assert(rollback&&File.ReadAllText(Path.Combine(app,"RalroNia.exe"))=="v2"&&File.ReadAllText(Path.Combine(connector,"CSXS/manifest.xml"))=="v2","Connector rollback failed");
    bool traversal=false;try{Engine.Under(root,"../outside");}catch(IOException){traversal=true;}
    Assert(traversal,"Path traversal accepted");
