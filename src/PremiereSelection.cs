@@ -11,7 +11,7 @@ namespace RenriMex
     sealed class PremiereSelection : Panel
     {
         internal readonly PremiereVersion[] Versions;
-        internal readonly SetupButton Manage;
+        internal readonly SetupButton RemoveSelected;
         readonly CheckBox[] boxes;
         readonly Label[] statuses;
         readonly string[] states;
@@ -40,7 +40,7 @@ namespace RenriMex
                 states[i] = Status(Versions[i]);
             }
             hint = Add(new Label { Visible = false }, "Check the result for each version. Open the log for details.", 0, 216, 470, 26, 9, false);
-            Manage = Add(new SetupButton(), "Remove selected connectors", 484, 212, 260, 30, 9, false);
+            RemoveSelected = Add(new SetupButton(), "Remove selected connectors", 484, 212, 260, 30, 9, false);
             Translate();
         }
         T Add<T>(T control, string text, int x, int y, int w, int h, float size, bool bold) where T : Control

@@ -122,7 +122,7 @@ if(!existing.Found)Label("RalroNia, MelleNex and Nowload. Everything stays on yo
 premiereVersions=new PremiereSelection{Location=new Point(30,12)};
 pages[1].Controls.Add(premiereVersions);
 foreach(Control child in premiereVersions.Controls)child.Font=SetupFonts.At(child.Font.Size,child.Font.Bold);
-premiereVersions.Manage.Click+=ManageConnectors;
+premiereVersions.RemoveSelected.Click+=RemoveSelectedConnectors;
 if(existing.Found)premiereVersions.SelectVersions(Maintenance.ConnectorVersions(premiereVersions.Selected,premiereVersions.Versions,PremiereConnectors.Roots(premiereVersions.Versions)));
 string[] names={"RalroNia","MelleNex","Nowload"};
 string[] descriptions={"Review pauses and apply cuts to your Premiere sequence.","Find your files and send them to the Premiere timeline.","Download MP3 or MP4 from a link, ready for editing."};
@@ -399,9 +399,9 @@ busy=false;cancelled=false;language.Enabled=theme.Enabled=paletteChoice.Enabled=
 void ErrorLog(object sender,EventArgs e){OpenLog();}
 void OpenLog(){if(installationLog!=null)System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(installationLog){UseShellExecute=true});}
 
-async void ManageConnectors(object sender,EventArgs e)
+async void RemoveSelectedConnectors(object sender,EventArgs e)
 {
-if(premiereVersions.Manage.Text==T("Open installation log")){OpenLog();return;}
+if(premiereVersions.RemoveSelected.Text==T("Open installation log")){OpenLog();return;}
 try
 {
 if(preview||premiereVersions.Selected.Length==0)return;
@@ -409,7 +409,7 @@ if(!Confirm("Remove only the selected connectors? RalroNia and your projects wil
 Engine.EnsureClosed();busy=true;premiereVersions.Enabled=action.Enabled=back.Enabled=false;PremiereVersion[] selected=premiereVersions.Selected;string[] roots=PremiereConnectors.Roots(premiereVersions.Versions);string backup=Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),"RalroNia","ConnectorBackups",Guid.NewGuid().ToString("N"));
 List<Dictionary<string,object>> results=await System.Threading.Tasks.Task.Run(delegate{return PremiereConnectors.Apply("",selected,roots,backup,true);});
 installationLog=PremiereConnectors.Log(results,backup,"remove-selected");
-premiereVersions.ShowResults(results);premiereVersions.Manage.Text=T("Open installation log");
+premiereVersions.ShowResults(results);premiereVersions.RemoveSelected.Text=T("Open installation log");
 }
 catch(Exception error){MessageBox.Show(this,T(error.Message),"RalroNia",MessageBoxButtons.OK,MessageBoxIcon.Information);}
 finally{busy=false;premiereVersions.Enabled=back.Enabled=true;RefreshPage();}
